@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace IXVEVO.LoadRunner.CorrelationSDK
+{
+    public interface ICorrelatableObject : IStepLocator
+    {
+        void GetPropertiesCollection(ref List<ICorrelatableProperty> properties);
+    }
+}

@@ -1,0 +1,7 @@
+namespace IXVEVO.LoadRunner.CorrelationSDK
+{
+    public interface ICorrelationObjectBase
+    {
+        string ParameterName { get; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace IXVEVO.LoadRunner.CorrelationSDK
+{
+    public enum eCorrelationStudioState
+    {
+        eCorrelationStudio_Succeeds,
+        eCorrelationStudio_ScriptStateError
+    }
+}

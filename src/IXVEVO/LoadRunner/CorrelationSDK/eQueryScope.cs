@@ -1,0 +1,10 @@
+namespace IXVEVO.LoadRunner.CorrelationSDK
+{
+    public enum eQueryScope
+    {
+        QUERY_NONE,
+        QUERY_ALL,
+        QUERY_BEFORE,
+        QUERY_AFTER
+    }
+}

@@ -1,0 +1,4 @@
+using System.Reflection;
+using Dorvevia.VersionInfo;
+
+[assembly: AssemblyFileVersion("1.0.0." + BuildInfo.Number)]
