@@ -717,6 +717,7 @@ namespace IXVEVO.LoadRunner.ScriptContext
                     m_ScriptAnalizer.ParseStep(stepStr, ref newStepInfo);
                     if (newStepInfo != null)
                     {
+                        ((StepLocatorImpl)step).StepInfo = newStepInfo;
                         m_StepUtils.AddStepToPosition(spAction, currStepInfo.StepID, newStepInfo, retStep, 0);
                         // After the parsed step, an empty step is added directly after it.
                         IScriptAnalyzer2 sa2 = (IScriptAnalyzer2)m_ScriptAnalizer;
