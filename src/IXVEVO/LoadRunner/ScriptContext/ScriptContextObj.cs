@@ -210,8 +210,8 @@ namespace IXVEVO.LoadRunner.ScriptContext
                     nextStep = pCurrentStep.NextStep;
                     while (nextStep != null)
                     {
-                        if ((nextStep.StepType == STEP_TYPE_COMMENT)
-                            || (nextStep.StepType == STEP_TYPE_EXTRACTION))
+                        if (((nextStep.StepType & STEP_TYPE_COMMENT) == STEP_TYPE_COMMENT)
+                            || ((nextStep.StepType & STEP_TYPE_EXTRACTION) == STEP_TYPE_EXTRACTION))
                             retSteps.Add(nextStep);
                         nextStep = nextStep.NextStep;
                     }
@@ -317,6 +317,8 @@ namespace IXVEVO.LoadRunner.ScriptContext
             {
                 if ((m_EventManager != null) && !bInvalidateCorrelationUI)
                     m_EventManager.Fire_OnApplyCorrelationEnded(eCorrelationStudioState.eCorrelationStudio_ScriptStateError);
+                else
+                    throw;
             }
 
         }
@@ -340,6 +342,8 @@ namespace IXVEVO.LoadRunner.ScriptContext
             {
                 if ((m_EventManager != null) && !bInvalidateCorrelationUI)
                     m_EventManager.Fire_OnApplyCorrelationEnded(eCorrelationStudioState.eCorrelationStudio_ScriptStateError);
+                else
+                    throw;
             }
         }
 
@@ -362,6 +366,8 @@ namespace IXVEVO.LoadRunner.ScriptContext
             {
                 if ((m_EventManager != null) && !bInvalidateCorrelationUI)
                     m_EventManager.Fire_OnApplyCorrelationEnded(eCorrelationStudioState.eCorrelationStudio_ScriptStateError);
+                else
+                    throw;
             }
         }
 
