@@ -412,7 +412,7 @@ namespace IXVEVO.LoadRunner.ScriptContext
                     // A comment step is kept in curCorrComment only for the very next visible
                     // step; this flag keeps it alive past the reset at the end of the loop body,
                     // so a following web_reg_save_param step can pair with it.
-                    bool commentStepDeleted = false;//for comment we create separate object. if the comment is removed we should remove the object as well 
+                    bool isCorrelationComment = false;//for comment we create separate object. if the comment is removed we should remove the object as well 
                     if (curStep.SnapshotType.CompareTo("html") == 0)
                     {
                         object curProps = spScript4Corr.GetCorrelatablePropsCollection(curStep);
@@ -427,12 +427,12 @@ namespace IXVEVO.LoadRunner.ScriptContext
                             spCorrObj.StepType = STEP_TYPE_SNAPSHOT + STEP_TYPE_CORRELATABLE;
                             spCorrObj.RecordSnapshotFileName = curStep.SnapshotFile;
                             spCorrObj.StepName = curStep.Name;
-                            string fileName, htmlfile, conversionParam;
-                            fileName = curStep.get_SnapshotFileProperty(eSnapshotFileProp.eSnapShot_HtmlFile);
-                            htmlfile = curStep.get_SnapshotFileProperty(eSnapshotFileProp.eSnapShot_ResourceFile);
+                            string htmlFile, resourceFile, conversionParam;
+                            htmlFile = curStep.get_SnapshotFileProperty(eSnapshotFileProp.eSnapShot_HtmlFile);
+                            resourceFile = curStep.get_SnapshotFileProperty(eSnapshotFileProp.eSnapShot_ResourceFile);
                             conversionParam = curStep.get_SnapshotFileProperty(eSnapshotFileProp.eSnapShot_ConversionParam);
                             spCorrObj.ReplaySnapshotFileName = 
-                                m_SnapArchive.GetReplaySnapshotName(fileName, htmlfile, conversionParam, spAction.Name);
+                                m_SnapArchive.GetReplaySnapshotName(htmlFile, resourceFile, conversionParam, spAction.Name);
                             curLocator = spCorrObj;
                             // Builds the property list from the analyzer's array before linking;
                             // curLocator is added to the chain only after the loop body, at the
@@ -450,12 +450,12 @@ namespace IXVEVO.LoadRunner.ScriptContext
                             spSnapObj.StepType = STEP_TYPE_SNAPSHOT;
                             spSnapObj.RecordSnapshotFileName = curStep.SnapshotFile;
                             spSnapObj.StepName = curStep.Name;
-                            string fileName, htmlfile, conversionParam;
-                            fileName = curStep.get_SnapshotFileProperty(eSnapshotFileProp.eSnapShot_HtmlFile);
-                            htmlfile = curStep.get_SnapshotFileProperty(eSnapshotFileProp.eSnapShot_ResourceFile);
+                            string htmlFile, resourceFile, conversionParam;
+                            htmlFile = curStep.get_SnapshotFileProperty(eSnapshotFileProp.eSnapShot_HtmlFile);
+                            resourceFile = curStep.get_SnapshotFileProperty(eSnapshotFileProp.eSnapShot_ResourceFile);
                             conversionParam = curStep.get_SnapshotFileProperty(eSnapshotFileProp.eSnapShot_ConversionParam);
                             spSnapObj.ReplaySnapshotFileName = 
-                               m_SnapArchive.GetReplaySnapshotName(fileName, htmlfile, conversionParam, spAction.Name);
+                               m_SnapArchive.GetReplaySnapshotName(htmlFile, resourceFile, conversionParam, spAction.Name);
                             curLocator = spSnapObj;
                         }
                     }
@@ -557,7 +557,7 @@ namespace IXVEVO.LoadRunner.ScriptContext
                                        stepName.Contains(CorrelationDefs.CORRELATION_COMMENT_PARAMETER_NAME)
                                         )
                             {
-                                commentStepDeleted = true;
+                                isCorrelationComment = true;
                                 curCorrComment = new CorrelationCommentObject();
                                 curCorrComment.ActionName = spAction.Name;
                                 curCorrComment.StepName = curStep.Name;
@@ -581,7 +581,7 @@ namespace IXVEVO.LoadRunner.ScriptContext
                     }
                     // Any step other than a correlation comment clears the pending comment, so a
                     // comment pairs only with the visible step right after it in the same action.
-                    if (!commentStepDeleted) curCorrComment = null; 
+                    if (!isCorrelationComment) curCorrComment = null; 
                 }
             }
             
@@ -696,7 +696,7 @@ namespace IXVEVO.LoadRunner.ScriptContext
             
             IAction spAction = m_StepUtils.GetActionByName(m_ActionMngr, currStep.ActionName);
             // 0 inserts the new step before currStep, 1 inserts it after.
-            int retStep = (eScope == eQueryScope.QUERY_BEFORE) ? 0 : 1;
+            int position = (eScope == eQueryScope.QUERY_BEFORE) ? 0 : 1;
             
             
             if (spAction != null)
@@ -724,7 +724,7 @@ namespace IXVEVO.LoadRunner.ScriptContext
                     if (newStepInfo != null)
                     {
                         ((StepLocatorImpl)step).StepInfo = newStepInfo;
-                        m_StepUtils.AddStepToPosition(spAction, currStepInfo.StepID, newStepInfo, retStep, 0);
+                        m_StepUtils.AddStepToPosition(spAction, currStepInfo.StepID, newStepInfo, position, 0);
                         // After the parsed step, an empty step is added directly after it.
                         IScriptAnalyzer2 sa2 = (IScriptAnalyzer2)m_ScriptAnalizer;
                         if (sa2 != null)
@@ -745,13 +745,13 @@ namespace IXVEVO.LoadRunner.ScriptContext
                     }
                 }
                 else
-                    m_StepUtils.AddStepToPosition(spAction, currStepInfo.StepID, stepInfo, retStep, 0);
+                    m_StepUtils.AddStepToPosition(spAction, currStepInfo.StepID, stepInfo, position, 0);
 
                 // The in-memory chain is only patched after RefreshData; otherwise only the script
                 // is changed.
                 if (m_bDataUpdated)
                 {
-                    if (retStep == 1)
+                    if (position == 1)
                     {
                         IStepLocator nextStep = currStep.NextStep;
                         currStep.NextStep = step;
