@@ -102,14 +102,12 @@ namespace IXVEVO.LoadRunner.ScriptContext
                             out List<ICorrelatableObject> pCollectionUnk)
         {
             pCollectionUnk = null;
-            Exception exep = null;
             List<ICorrelatableObject> retSteps = new List<ICorrelatableObject>();
 
             switch (lScope)
             {
                 case eQueryScope.QUERY_NONE:
-                    exep = new Exception("Undefined scope");
-                    throw exep;
+                    throw new Exception("Undefined scope");
                 case eQueryScope.QUERY_ALL:
                     foreach (IStepLocator curStep in m_CorrObjects)
                     {
@@ -124,8 +122,7 @@ namespace IXVEVO.LoadRunner.ScriptContext
                 case eQueryScope.QUERY_BEFORE:
                     if (pCurrentStep == null)
                     {
-                         exep = new Exception("Current step net defined when scope not ALL");
-                         throw exep;
+                        throw new Exception("Current step net defined when scope not ALL");
                     }
                     IStepLocator prevStep;
                     // The walk goes backward from the step before pCurrentStep, so results come
@@ -143,8 +140,7 @@ namespace IXVEVO.LoadRunner.ScriptContext
                 case eQueryScope.QUERY_AFTER:
                     if (pCurrentStep == null)
                     {
-                         exep = new Exception("Current step net defined when scope not ALL");
-                         throw exep;
+                        throw new Exception("Current step net defined when scope not ALL");
                     }
                     IStepLocator nextStep;
                     // The walk starts after pCurrentStep, so pCurrentStep itself is never
@@ -165,14 +161,12 @@ namespace IXVEVO.LoadRunner.ScriptContext
                             out List<IStepLocator> pCollectionUnk)
         {
             pCollectionUnk = null;
-            Exception exep = null;
             List<IStepLocator> retSteps = new List<IStepLocator>();
 
             switch (lScope)
             {
                 case eQueryScope.QUERY_NONE:
-                    exep = new Exception("Undefined scope");
-                    throw exep;
+                    throw new Exception("Undefined scope");
                 case eQueryScope.QUERY_ALL:
                     foreach (IStepLocator curStep in m_CorrObjects)
                     {
@@ -186,8 +180,7 @@ namespace IXVEVO.LoadRunner.ScriptContext
                 case eQueryScope.QUERY_BEFORE:
                     if (pCurrentStep == null)
                     {
-                        exep = new Exception("Current step net defined when scope not ALL");
-                        throw exep;
+                        throw new Exception("Current step net defined when scope not ALL");
                     }
                     IStepLocator prevStep;
                     prevStep = pCurrentStep.PrevStep;
@@ -203,8 +196,7 @@ namespace IXVEVO.LoadRunner.ScriptContext
                 case eQueryScope.QUERY_AFTER:
                     if (pCurrentStep == null)
                     {
-                        exep = new Exception("Current step net defined when scope not ALL");
-                         throw exep;
+                        throw new Exception("Current step net defined when scope not ALL");
                     }
                     IStepLocator nextStep;
                     nextStep = pCurrentStep.NextStep;
@@ -225,14 +217,12 @@ namespace IXVEVO.LoadRunner.ScriptContext
                             out List<ISnapshotObject> pCollectionUnk)
         {
             pCollectionUnk = null;
-            Exception exep = null;
             List<ISnapshotObject> retSteps = new List<ISnapshotObject>();
 
             switch (lScope)
             {
                 case eQueryScope.QUERY_NONE:
-                    exep = new Exception("Undefined scope");
-                    throw exep;
+                    throw new Exception("Undefined scope");
                 case eQueryScope.QUERY_ALL:
                     foreach (IStepLocator curStep in m_CorrObjects)
                     {
@@ -243,8 +233,7 @@ namespace IXVEVO.LoadRunner.ScriptContext
                 case eQueryScope.QUERY_BEFORE:
                     if (pCurrentStep == null)
                     {
-                        exep = new Exception("Current step net defined when scope not ALL");
-                        throw exep;
+                        throw new Exception("Current step net defined when scope not ALL");
                     }
                     IStepLocator prevStep;
                     prevStep = pCurrentStep.PrevStep;
@@ -258,8 +247,7 @@ namespace IXVEVO.LoadRunner.ScriptContext
                 case eQueryScope.QUERY_AFTER:
                     if (pCurrentStep == null)
                     {
-                         exep = new Exception("Current step net defined when scope not ALL");
-                         throw exep;
+                        throw new Exception("Current step net defined when scope not ALL");
                     }
                     IStepLocator nextStep;
                     nextStep = pCurrentStep.NextStep;
@@ -391,7 +379,6 @@ namespace IXVEVO.LoadRunner.ScriptContext
             // lists stay empty.
             IScriptAnalyzer4CorrelationStudio spScript4Corr = (IScriptAnalyzer4CorrelationStudio)m_ScriptAnalizer;
             if (spScript4Corr == null) return retVal;
-            int nActions = m_ActionMngr.Actions.Count;
             StepLocatorImpl curLocator = null;
             StepLocatorImpl prevLocator = null;
             foreach (IAction spAction in m_ActionMngr.Actions)
@@ -433,7 +420,6 @@ namespace IXVEVO.LoadRunner.ScriptContext
                             conversionParam = curStep.get_SnapshotFileProperty(eSnapshotFileProp.eSnapShot_ConversionParam);
                             spCorrObj.ReplaySnapshotFileName = 
                                 m_SnapArchive.GetReplaySnapshotName(htmlFile, resourceFile, conversionParam, spAction.Name);
-                            curLocator = spCorrObj;
                             // Builds the property list from the analyzer's array before linking;
                             // curLocator is added to the chain only after the loop body, at the
                             // shared linking step.
@@ -444,8 +430,7 @@ namespace IXVEVO.LoadRunner.ScriptContext
                         else
                         {
                             SnapshotObjectImpl spSnapObj = new SnapshotObjectImpl();
-                            string actionName = spAction.Name;
-                            spSnapObj.ActionName = actionName;
+                            spSnapObj.ActionName = spAction.Name;
                             spSnapObj.StepInfo = curStep;
                             spSnapObj.StepType = STEP_TYPE_SNAPSHOT;
                             spSnapObj.RecordSnapshotFileName = curStep.SnapshotFile;
@@ -472,7 +457,6 @@ namespace IXVEVO.LoadRunner.ScriptContext
                             spCorrObj.StepInfo = curStep;
                             spCorrObj.StepType = STEP_TYPE_CORRELATABLE;
                             spCorrObj.StepName = curStep.Name;
-                            curLocator = spCorrObj;
                             ConvertArrayToPropertyCollection(arr, spCorrObj);
                             curLocator = spCorrObj;
                         }
@@ -501,7 +485,6 @@ namespace IXVEVO.LoadRunner.ScriptContext
                                     // StepLocatorImpl or this cast throws.
                                     StepLocatorImpl locatorImpl = (StepLocatorImpl)curStep.Data;
                                     string comm = curCorrComment.Comment;
-                                    string prefix = CorrelationDefs.CORRELATION_COMMENT_PREFIX;
                                     int parameterNameStart = comm.IndexOf(CorrelationDefs.CORRELATION_COMMENT_PARAMETER_NAME);
                                     if (parameterNameStart != -1)
                                     {
