@@ -264,8 +264,8 @@ namespace IXVEVO.LoadRunner.ScriptContext
             // scope.
             if (retSteps.Count > 0) pCollectionUnk = retSteps;
         }
-        #endregion IScriptDataQuery implementation
-        #region IScriptContextUpdate implementation
+        #endregion public methods
+        #region IScriptUpdate implementation
 
         public void QueryCorrelationParameterNames(out List<string> parameterNames)
         {
@@ -359,9 +359,9 @@ namespace IXVEVO.LoadRunner.ScriptContext
             }
         }
 
-        #endregion IScriptContextUpdate implementation
+        #endregion IScriptUpdate implementation
 
-        #endregion public methods
+        #endregion IScriptDataQuery implementation
 
         /// <summary>
         /// Traverses the scripts until the <see cref="m_CorrObjects">correlation objects</see> 
